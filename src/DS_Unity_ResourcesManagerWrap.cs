@@ -1,0 +1,273 @@
+/// <summary>
+/// Exposes static members of DS.Unity.ResourcesManager to Lua as the global library
+/// ResourcesManager.
+/// </summary>
+public class DS_Unity_ResourcesManagerWrap
+{
+	public DS_Unity_ResourcesManagerWrap()
+	{
+	}
+
+	public static void Register(LuaInterface.LuaState L)
+	{
+		// Static lib: functions are called without an instance, so argument slots begin at 1.
+		L.BeginStaticLibs("ResourcesManager");
+		L.RegFunction("Init", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.Init));
+		L.RegFunction("LoadObject", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.LoadObject));
+		L.RegFunction("UnLoad", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.UnLoad));
+		L.RegFunction("UnLoadBundle", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.UnLoadBundle));
+		L.RegFunction("UnLoadBundle1", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.UnLoadBundle1));
+		L.RegFunction("Load", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.Load));
+		L.RegFunction("DestroyAll", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.DestroyAll));
+		L.RegFunction("ClearTempAsset", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.ClearTempAsset));
+		L.RegFunction("GetAssetConfig", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.GetAssetConfig));
+		L.RegFunction("ReadAssetConfig", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.ReadAssetConfig));
+		L.RegVar("OS_Dir", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.get_OS_Dir), new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.set_OS_Dir));
+		L.EndStaticLibs();
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int Init(System.IntPtr L)
+	{
+		try
+		{
+			// Takes no arguments; any extra value passed from Lua is an error.
+			LuaInterface.ToLua.CheckArgsCount(L, 0);
+			DS.Unity.ResourcesManager.Init();
+			return 0;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int LoadObject(System.IntPtr L)
+	{
+		try
+		{
+			LuaInterface.ToLua.CheckArgsCount(L, 2);
+			string str = LuaInterface.ToLua.CheckString(L, 1);
+			// The second argument must be a Lua-side type object that ToLua maps to a System.Type.
+			System.Type type = LuaInterface.ToLua.CheckMonoType(L, 2);
+			UnityEngine.Object o = DS.Unity.ResourcesManager.LoadObject(str, type);
+			// Push is used instead of PushObject so a UnityEngine.Object result is handled through
+			// ToLua's Unity-object path.
+			LuaInterface.ToLua.Push(L, o);
+			return 1;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int UnLoad(System.IntPtr L)
+	{
+		try
+		{
+			LuaInterface.ToLua.CheckArgsCount(L, 1);
+			string abPath = LuaInterface.ToLua.CheckString(L, 1);
+			DS.Unity.ResourcesManager.UnLoad(abPath);
+			return 0;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int UnLoadBundle(System.IntPtr L)
+	{
+		try
+		{
+			// Overloads are chosen by argument count; with one argument the flag defaults to true.
+			int count = LuaInterface.LuaDLL.lua_gettop(L);
+			if (count == 1)
+			{
+				string str = LuaInterface.ToLua.CheckString(L, 1);
+				DS.Unity.ResourcesManager.UnLoadBundle(str, true);
+				return 0;
+			}
+			if (count == 2)
+			{
+				string str2 = LuaInterface.ToLua.CheckString(L, 1);
+				// The flag must be a real boolean; nil or a number fails the check.
+				bool flag = LuaInterface.LuaDLL.luaL_checkboolean(L, 2);
+				DS.Unity.ResourcesManager.UnLoadBundle(str2, flag);
+				return 0;
+			}
+			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.UnLoadBundle");
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int UnLoadBundle1(System.IntPtr L)
+	{
+		try
+		{
+			// Same dispatch as UnLoadBundle, with the flag defaulting to true when omitted.
+			int count = LuaInterface.LuaDLL.lua_gettop(L);
+			if (count == 1)
+			{
+				string str = LuaInterface.ToLua.CheckString(L, 1);
+				DS.Unity.ResourcesManager.UnLoadBundle1(str, true);
+				return 0;
+			}
+			if (count == 2)
+			{
+				string str2 = LuaInterface.ToLua.CheckString(L, 1);
+				bool flag = LuaInterface.LuaDLL.luaL_checkboolean(L, 2);
+				DS.Unity.ResourcesManager.UnLoadBundle1(str2, flag);
+				return 0;
+			}
+			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.UnLoadBundle1");
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int Load(System.IntPtr L)
+	{
+		try
+		{
+			LuaInterface.ToLua.CheckArgsCount(L, 2);
+			string str = LuaInterface.ToLua.CheckString(L, 1);
+			System.Type type = LuaInterface.ToLua.CheckMonoType(L, 2);
+			UnityEngine.Object o = DS.Unity.ResourcesManager.Load(str, type);
+			LuaInterface.ToLua.Push(L, o);
+			return 1;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int DestroyAll(System.IntPtr L)
+	{
+		try
+		{
+			LuaInterface.ToLua.CheckArgsCount(L, 0);
+			DS.Unity.ResourcesManager.DestroyAll();
+			return 0;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int ClearTempAsset(System.IntPtr L)
+	{
+		try
+		{
+			// With no argument the time passed is 1; any count above one raises a Lua error.
+			int count = LuaInterface.LuaDLL.lua_gettop(L);
+			if (count == 0)
+			{
+				DS.Unity.ResourcesManager.ClearTempAsset(1);
+				return 0;
+			}
+			if (count == 1)
+			{
+				// Cast truncates toward zero, so 0.5 becomes 0.
+				int time = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 1);
+				DS.Unity.ResourcesManager.ClearTempAsset(time);
+				return 0;
+			}
+			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.ClearTempAsset");
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int GetAssetConfig(System.IntPtr L)
+	{
+		try
+		{
+			LuaInterface.ToLua.CheckArgsCount(L, 1);
+			string luaFileName = LuaInterface.ToLua.CheckString(L, 1);
+			DS.Unity.AssetConfig config = DS.Unity.ResourcesManager.GetAssetConfig(luaFileName);
+			// PushObject wraps the config as userdata for Lua.
+			LuaInterface.ToLua.PushObject(L, config);
+			return 1;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int ReadAssetConfig(System.IntPtr L)
+	{
+		try
+		{
+			int count = LuaInterface.LuaDLL.lua_gettop(L);
+			// Calling with no arguments reads the configuration named "base".
+			if (count == 0)
+			{
+				DS.Unity.ResourcesManager.ReadAssetConfig("base");
+				return 0;
+			}
+			if (count == 1)
+			{
+				string luaFileName = LuaInterface.ToLua.CheckString(L, 1);
+				DS.Unity.ResourcesManager.ReadAssetConfig(luaFileName);
+				return 0;
+			}
+			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.ReadAssetConfig");
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int get_OS_Dir(System.IntPtr L)
+	{
+		try
+		{
+			LuaInterface.LuaDLL.lua_pushstring(L, DS.Unity.ResourcesManager.OS_Dir);
+			return 1;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+
+	[LuaInterface.MonoPInvokeCallbackAttribute(typeof(LuaInterface.LuaCSFunction))]
+	private static int set_OS_Dir(System.IntPtr L)
+	{
+		try
+		{
+			// Slot 2 holds the value; ToLua passes the library table or key in slot 1 for static
+			// setters.
+			string oS_Dir = LuaInterface.ToLua.CheckString(L, 2);
+			DS.Unity.ResourcesManager.OS_Dir = oS_Dir;
+			return 0;
+		}
+		catch (System.Exception ex)
+		{
+			return LuaInterface.LuaDLL.toluaL_exception(L, ex);
+		}
+	}
+}
