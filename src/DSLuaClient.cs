@@ -5,7 +5,6 @@ using DS.Unity;
 using Game;
 using FairyGUI;
 using DS.Extension;
-using DS.Tools;
 
 /// <summary>
 /// 客户端初始化加载

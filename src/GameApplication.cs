@@ -9,8 +9,6 @@ using System.Collections.Generic;
 using System;
 using DS.Product;
 using Game;
-using DS.Tools;
-using SimpleJSON;
 
 /// <summary>
 /// 运行框架将会在Awake中实例化

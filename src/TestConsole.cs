@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using FairyGUI;
 using System.Collections.Generic;
-using DS.Tools;
 using DS.Core;
 
 /// <summary>

@@ -320,7 +320,7 @@ namespace DS.Unity {
                 // On a duplicate path reading stops, but the folder is still not marked loaded, so
                 // it will be read again next call.
                 if (_assetConfigMapByPath.ContainsKey(config.Path)) {
-                    Debugger.LogError(config.Path);
+                    DS.Core.Debugger.LogError(config.Path);
                     return;
                 }
                 _assetConfigMapByPath.Add(config.Path, config);
