@@ -148,7 +148,7 @@ public sealed class HttpServer : IDisposable
             int h = part.IndexOf("\r\n\r\n"u8);
             if (h >= 0)
             {
-                var m = Regex.Match(Encoding.UTF8.GetString(part[..h]), "[; ]name=\"([^\"]*)\"");
+                var m = Regex.Match(Encoding.UTF8.GetString(part[..h]), "[; ]name=\"?([^\";\r\n]*)");
                 if (m.Success) parts[m.Groups[1].Value] = part[(h + 4)..].ToArray();
             }
             i = start + next;
