@@ -68,7 +68,7 @@ namespace DS.Core {
         public Message SendText(string cmd, string data, Action<MessageResponse> callback) {
             Message message = new Message { Command = cmd, TextData = data };
             int id = System.Threading.Interlocked.Increment(ref _lastRequestId);
-            _requests[id] = new Request { Message = message, Callback = callback, SentAt = _clock.ElapsedMilliseconds };
+            _requests[id] = new Request { Message = message, Callback = callback, SentAt = _clock.ElapsedTicks };
             ByteArray frame = new ByteArray();
             frame.WriteInt(id);
             frame.WriteUTF(Session);
@@ -177,15 +177,15 @@ namespace DS.Core {
             if (!_requests.TryRemove(id, out request)) {
                 return;
             }
-            _pingTotal += _clock.ElapsedMilliseconds - request.SentAt;
-            _pingCount++;
-            AveragePingTime = (int)(_pingTotal / _pingCount);
             if (request.Callback != null) {
                 _actions.Enqueue(() => {
                     request.Message.TextData = data;
                     request.Callback(new MessageResponse { MessageData = request.Message, ReturnCode = code });
                 });
             }
+            _pingTotal += _clock.ElapsedTicks - request.SentAt;
+            _pingCount++;
+            AveragePingTime = (int)Math.Ceiling(_pingTotal * 1000.0 / Stopwatch.Frequency / _pingCount);
         }
 
         private async Task<byte[]> ReadFrame() {
