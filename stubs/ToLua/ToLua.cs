@@ -55,7 +55,7 @@ namespace LuaInterface
             throw new LuaException($"bad argument #{n} (expected {t.FullName}, got {(o != null ? o.GetType().FullName : l.TypeName(ty))})");
         }
 
-        public static object ToObject(IntPtr L, int n) => LuaState.Get(L).ToVar(LuaDLL.S(L), n);
+        public static object ToObject(IntPtr L, int n) => LuaState.Get(L).ObjAt(LuaDLL.S(L), n);
 
         public static Type CheckMonoType(IntPtr L, int n)
         {
