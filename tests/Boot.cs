@@ -14,6 +14,7 @@ static class Boot {
 
     static Boot() {
         Application.persistentDataPath = Data;
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Data, true);
     }
 
     /// <summary>A new scene whose Lua Main.lua is the given script (the shipped one when null).</summary>
