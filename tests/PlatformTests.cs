@@ -105,9 +105,11 @@ public class PlatformTests {
     public void GetGPSGivesTheFixOrNothing() {
         GameApplication app = Boot.Start(Main);
         LocationService location = Input.location;
-        string Gps() {
+        // Through GameApplication.GetGPS, or from Lua through Utils.LocalAddress.
+        string Gps(bool fromLua = false) {
             Boot.Lua.DoString("gps = nil");
-            app.GetGPS(Boot.Lua.GetFunction("onGps"));
+            if (fromLua) Boot.Lua.DoString("Game.Utils.LocalAddress(onGps)");
+            else app.GetGPS(Boot.Lua.GetFunction("onGps"));
             Boot.Until(() => Boot.Lua["gps"] != null);
             return (string)Boot.Lua["gps"];
         }
@@ -115,6 +117,7 @@ public class PlatformTests {
             location.lastData = new LocationInfo { latitude = 31.25f, longitude = 121.5f };
             Assert.Equal("true,31.25,121.5", Gps());
             Assert.Equal(LocationServiceStatus.Stopped, location.status);
+            Assert.Equal("true,31.25,121.5", Gps(true));
 
             location.isEnabledByUser = false;
             Assert.Equal("false,0,0", Gps());
