@@ -6,7 +6,6 @@ namespace FairyGUI {
     public class GComponent : GObject {
         readonly List<GObject> _children = new List<GObject>();
         public readonly List<Controller> controllers = new List<Controller>();
-        public readonly List<Transition> transitions = new List<Transition>();
 
         public int numChildren => _children.Count;
 
@@ -40,7 +39,6 @@ namespace FairyGUI {
 
         public Controller GetController(string name) => controllers.Find(c => c.name == name);
 
-        public Transition GetTransition(string name) => transitions.Find(t => t.name == name);
     }
 
     public class GRoot : GComponent {

@@ -12,7 +12,7 @@ namespace FairyGUI {
         static readonly Dictionary<string, UIPackage> _byPath = new Dictionary<string, UIPackage>();
         static readonly Dictionary<string, UIPackage> _byName = new Dictionary<string, UIPackage>();
 
-        public string name, assetPath;
+        public string name;
         readonly Dictionary<string, XML> _components = new Dictionary<string, XML>();
 
         public static UIPackage AddPackage(string assetPath) =>
@@ -23,7 +23,7 @@ namespace FairyGUI {
             TextAsset asset = loadFunc(assetPath + "_fui", ".bytes", typeof(TextAsset)) as TextAsset;
             if (asset == null) throw new Exception("FairyGUI: package description not found: " + assetPath);
             XML desc = new XML(new StreamReader(new MemoryStream(asset.bytes)).ReadToEnd());
-            pkg = new UIPackage { name = desc.GetAttribute("name"), assetPath = assetPath };
+            pkg = new UIPackage { name = desc.GetAttribute("name") };
             foreach (XML c in desc.Elements("component")) pkg._components[c.GetAttribute("name")] = c;
             _byPath[assetPath] = pkg;
             _byName[pkg.name] = pkg;
@@ -39,10 +39,6 @@ namespace FairyGUI {
             foreach (XML e in desc.Elements()) {
                 if (e.name == "controller") {
                     com.AddController(new Controller(e.GetAttribute("name"), e.GetAttributeArray("pages")));
-                } else if (e.name == "transition") {
-                    Transition t = new Transition(e.GetAttribute("name"));
-                    foreach (XML item in e.Elements("item")) t.items.Add(new TransitionItem { label = item.GetAttribute("label") });
-                    com.transitions.Add(t);
                 } else {
                     GObject child = e.name switch {
                         "text" => new GTextField(),

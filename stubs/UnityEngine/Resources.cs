@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine {
     public class TextAsset : Object {
         public byte[] bytes { get; internal set; }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
     }
 
     public static class Resources {

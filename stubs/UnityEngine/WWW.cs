@@ -18,15 +18,13 @@ namespace UnityEngine {
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable {
+    public class WWW : CustomYieldInstruction {
         static readonly HttpClient _client = new HttpClient();
         volatile bool _done;
         long _received, _length;
 
-        public string url { get; }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
-        public string text { get { return bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes); } }
         public bool isDone { get { return _done; } }
         public float progress { get { return _done ? 1f : _length > 0 ? (float)_received / _length : 0f; } }
         public override bool keepWaiting { get { return !_done; } }
@@ -34,7 +32,6 @@ namespace UnityEngine {
         public WWW(string url) : this(url, (WWWForm)null) { }
 
         public WWW(string url, WWWForm form) {
-            this.url = url;
             HttpRequestMessage request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (form != null) {
                 MultipartFormDataContent content = new MultipartFormDataContent();
@@ -65,7 +62,5 @@ namespace UnityEngine {
             }
             _done = true;
         }
-
-        public void Dispose() { }
     }
 }
