@@ -119,13 +119,10 @@ namespace DS.Core {
                     return;
                 }
                 try {
-                    byte[] frame = new byte[payload.Length + 4];
-                    frame[0] = (byte)(payload.Length >> 24);
-                    frame[1] = (byte)(payload.Length >> 16);
-                    frame[2] = (byte)(payload.Length >> 8);
-                    frame[3] = (byte)payload.Length;
-                    Buffer.BlockCopy(payload, 0, frame, 4, payload.Length);
-                    _stream.Write(frame, 0, frame.Length);
+                    ByteArray length = new ByteArray();
+                    length.WriteInt(payload.Length);
+                    _stream.Write(length.ToArray(), 0, 4);
+                    _stream.Write(payload, 0, payload.Length);
                 } catch (Exception e) {
                     Debugger.LogError(e.Message);
                 }
@@ -193,7 +190,7 @@ namespace DS.Core {
             if (head == null) {
                 return null;
             }
-            return await ReadExactly((head[0] << 24) | (head[1] << 16) | (head[2] << 8) | head[3]);
+            return await ReadExactly(new ByteArray(head).ReadInt());
         }
 
         private async Task<byte[]> ReadExactly(int length) {
