@@ -110,10 +110,22 @@ public class ResourceTests {
             Boot.Until(() => (long)Boot.Lua["done"] > 0);
             Assert.True(bar.value == 100 && view.isDisposed);
             Assert.True(GameApplication.CheckVersion("1.0.1", ga) && !GameApplication.CheckVersion("1.0.2", ga));
+            Lua("assert(R.LoadObject('extend/ga/Icon', GO) and R.LoadObject('extend/gb/Icon', GO))");
+            Boot.Frames(3);
+            Assert.Equal(1L, Boot.Lua["done"]);
+
+            // A version the server lacks: the view stays with the failure text, no callback, nothing thrown.
+            int thrown = 0;
+            LogCallback onLog = (text, stack, type) => thrown += type == LogType.Exception ? 1 : 0;
+            Application.logMessageReceived += onLog;
+            Lua("missing = { c = Pack('ga') } missing.c.version = '1.0.2'");
+            app.UpdateGameAssetView(Boot.Lua.GetTable("missing"), Boot.Lua.GetFunction("Done"));
+            view = Top;
+            Boot.Until(() => view.GetChild("tex_info").text.StartsWith("更新失败："));
+            Boot.Frames(3);
+            Application.logMessageReceived -= onLog;
+            Assert.True(thrown == 0 && !view.isDisposed && (long)Boot.Lua["done"] == 1);
         }
-        Lua("assert(R.LoadObject('extend/ga/Icon', GO) and R.LoadObject('extend/gb/Icon', GO))");
-        Boot.Frames(3);
-        Assert.Equal(1L, Boot.Lua["done"]);
         // Up to date: no download (the server is gone).
         app.UpdateGameAssetView(Boot.Lua.GetTable("packs"), Boot.Lua.GetFunction("Done"));
         Assert.Equal("正在检查资源。。。", Top.GetChild("tex_info").text);

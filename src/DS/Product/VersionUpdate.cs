@@ -15,6 +15,7 @@ namespace DS.Product {
     /// <summary>
     /// Brings the pack under PACK_PATH + path up to the server version: downloads
     /// PackUrl + path + version + ".zip", unzips it there and writes its version file.
+    /// Done only once the pack is in place; a failed download leaves the failure in TextTip.
     /// </summary>
     public class VersionUpdate {
         private const string VERSION_FILE = "version";
@@ -52,7 +53,6 @@ namespace DS.Product {
             if (!string.IsNullOrEmpty(www.error)) {
                 TextTip = "更新失败：" + www.error;
                 Debugger.LogError(url + " " + www.error);
-                Done = true;
                 yield break;
             }
             string dir = ResourcesManager.PACK_PATH + _path;
