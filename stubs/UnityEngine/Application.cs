@@ -15,7 +15,7 @@ namespace UnityEngine {
         public static string persistentDataPath {
             get {
                 if (_persistentDataPath == null) {
-                    persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program");
+                    persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Program");
                 }
                 return _persistentDataPath;
             }

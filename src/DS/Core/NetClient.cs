@@ -130,7 +130,7 @@ namespace DS.Core {
         }
 
         private async Task Run(string session) {
-            TcpClient tcp = new TcpClient();
+            TcpClient tcp = new TcpClient { NoDelay = true };
             _tcp = tcp;
             try {
                 Task connect = tcp.ConnectAsync(_host, _port);
