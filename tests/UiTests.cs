@@ -115,6 +115,8 @@ public class UiTests {
         GObject owner = new GObject { width = 10, height = 20 };
         root.AddChild(owner);
         XML xml = new XML("<gear controller='c' pages='p0,p1' values='100,50|200,80' default='1,1' tween='true' ease='Linear' duration='0.5'/>");
+        GTextField label = new GTextField();
+        root.AddChild(label);
         Lua(@"local G = FairyGUI
             local d = G.GearDisplay.New(a)
             r = { free = d.connected }
@@ -135,7 +137,7 @@ public class UiTests {
             s:Apply()
             s:UpdateFromRelations(5, 5)
             s:Apply()
-            r.tweener = s.tweener == nil
+            size = s
             r.tweenerErr = select(2, pcall(function() s.tweener = 1 end))
             r.all = 0
             for _, k in ipairs({ 'GearColor', 'GearLook', 'GearText' }) do
@@ -147,12 +149,19 @@ public class UiTests {
                 g:Apply()
                 if g.delay == 2 and g.controller == c and not g.tween then r.all = r.all + 1 end
             end", owner, xml, ctrl);
+        Lua("a:Setup(b)", label.GetGear(4), new XML("<gear controller='c' pages='p0,p1' values='#ff0000|#0000ff,#000000'/>"));
         Assert.Equal((true, false, "p1", true, false, true), (R("free"), R("off"), R("page"), R("locked"), R("released"), R("on")));
         Assert.Contains("invalid arguments to ctor method: FairyGUI.GearDisplay.New", (string)R("ctorErr"));
         Assert.Contains("read-only", (string)R("connErr"));
         Assert.Equal((true, 0.5, "Linear", true), (R("tween"), R("time"), R("ease"), R("ctrl")));
+        // A page change colours the label at once; the size gear's tweener moves its owner, then ends at the page's value.
+        ctrl.selectedIndex = 1;
+        Assert.Equal(new Color(0, 0, 1), label.color);
+        Func<bool> running = () => { Boot.Lua.DoString("r.running = size.tweener ~= nil"); return (bool)R("running"); };
+        Boot.Frames(8);
+        Assert.True(running() && owner.width > 10 && owner.width < 105);
+        Boot.Until(() => !running());
         Assert.Equal((105f, 55f), (owner.width, owner.height));
-        Assert.Equal(true, R("tweener"));
         Assert.Contains("read-only", (string)R("tweenerErr"));
         Assert.Equal(3L, R("all"));
     }

@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI's GComponent, GRoot, GButton, GTextField, GProgressBar, GList and GGraph (FairyGUI): plain object state.
+// Stand-in for FairyGUI's GComponent, GRoot, GButton, GTextField (with IColorGear), GProgressBar, GList and GGraph (FairyGUI): plain object state.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -52,8 +52,13 @@ namespace FairyGUI {
         }
     }
 
-    public class GTextField : GObject {
+    public interface IColorGear {
+        Color color { get; set; }
+    }
+
+    public class GTextField : GObject, IColorGear {
         string _text = "";
+        public Color color { get; set; } = Color.black;
         public override string text { get => _text; set => _text = value; }
     }
 

@@ -1,4 +1,5 @@
-// Stand-in for FairyGUI's gears (FairyGUI.GearBase, GearDisplay, GearColor, GearLook, GearSize, GearText): plain per-page state, changes apply at once.
+// Stand-in for FairyGUI's gears (FairyGUI.GearBase, GearDisplay, GearColor, GearLook, GearSize, GearText): per-page state,
+// applied at once or, with tween on, moved there by a Tweener.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,6 +53,7 @@ namespace FairyGUI {
         public abstract void UpdateState();
 
         protected static float ParseFloat(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+        protected static float Mix(float from, float to, float t) => from + (to - from) * t;
     }
 
     public class GearDisplay : GearBase {
@@ -109,10 +111,12 @@ namespace FairyGUI {
             else _storage[pageId] = Parse(value);
         }
 
-        public override void Apply() {
+        protected T Target() {
             string page = controller?.selectedPageId;
-            Write(page != null && _storage.TryGetValue(page, out T v) ? v : _default);
+            return page != null && _storage.TryGetValue(page, out T v) ? v : _default;
         }
+
+        public override void Apply() { Write(Target()); }
 
         public override void UpdateState() {
             string page = controller?.selectedPageId;
@@ -121,14 +125,34 @@ namespace FairyGUI {
         }
     }
 
-    public class GearColor : GearValues<Color> {
-        public Color color = Color.white;
+    /// <summary>With tween on (and not disabled for all), Apply moves the owner's value from where it is to the
+    /// page's value over tweenTime seconds after delay, eased by easeType; tweener runs meanwhile.</summary>
+    public abstract class GearTweened<T> : GearValues<T> {
         public Tweener tweener { get; private set; }
 
+        protected GearTweened(GObject owner) : base(owner) { }
+
+        protected abstract T Lerp(T from, T to, float t);
+
+        public override void Apply() {
+            T from = Read(), to = Target();
+            tweener?.Kill();
+            tweener = null;
+            if (!tween || disableAllTweenEffect || Equals(from, to)) {
+                Write(to);
+                return;
+            }
+            Write(Lerp(from, to, 0));
+            tweener = new Tweener(delay, tweenTime, easeType, t => Write(Lerp(from, to, t)), () => tweener = null);
+        }
+    }
+
+    public class GearColor : GearTweened<Color> {
         public GearColor(GObject owner) : base(owner) { }
 
-        protected override Color Read() => color;
-        protected override void Write(Color value) { color = value; }
+        protected override Color Read() => _owner is IColorGear c ? c.color : Color.white;
+        protected override void Write(Color value) { if (_owner is IColorGear c) c.color = value; }
+        protected override Color Lerp(Color from, Color to, float t) => Color.Lerp(from, to, t);
 
         protected override Color Parse(string value) {
             string hex = value.Split(',')[0].TrimStart('#');
@@ -138,9 +162,7 @@ namespace FairyGUI {
         }
     }
 
-    public class GearLook : GearValues<(float alpha, float rotation, bool grayed, bool touchable)> {
-        public Tweener tweener { get; private set; }
-
+    public class GearLook : GearTweened<(float alpha, float rotation, bool grayed, bool touchable)> {
         public GearLook(GObject owner) : base(owner) { }
 
         protected override (float alpha, float rotation, bool grayed, bool touchable) Read() =>
@@ -154,11 +176,13 @@ namespace FairyGUI {
             string[] p = value.Split(',');
             return (ParseFloat(p[0]), ParseFloat(p[1]), p[2] == "1" || p[2] == "true", p.Length < 4 || p[3] == "1" || p[3] == "true");
         }
+
+        protected override (float alpha, float rotation, bool grayed, bool touchable) Lerp(
+            (float alpha, float rotation, bool grayed, bool touchable) from, (float alpha, float rotation, bool grayed, bool touchable) to, float t) =>
+            (Mix(from.alpha, to.alpha, t), Mix(from.rotation, to.rotation, t), to.grayed, to.touchable);
     }
 
-    public class GearSize : GearValues<(float width, float height, float scaleX, float scaleY)> {
-        public Tweener tweener { get; private set; }
-
+    public class GearSize : GearTweened<(float width, float height, float scaleX, float scaleY)> {
         public GearSize(GObject owner) : base(owner) { }
 
         protected override (float width, float height, float scaleX, float scaleY) Read() =>
@@ -172,6 +196,10 @@ namespace FairyGUI {
             float[] p = value.Split(',').Select(ParseFloat).ToArray();
             return (p[0], p[1], p.Length > 2 ? p[2] : 1, p.Length > 3 ? p[3] : 1);
         }
+
+        protected override (float width, float height, float scaleX, float scaleY) Lerp(
+            (float width, float height, float scaleX, float scaleY) from, (float width, float height, float scaleX, float scaleY) to, float t) =>
+            (Mix(from.width, to.width, t), Mix(from.height, to.height, t), Mix(from.scaleX, to.scaleX, t), Mix(from.scaleY, to.scaleY, t));
 
         public override void UpdateFromRelations(float dx, float dy) {
             foreach (string page in _storage.Keys.ToList()) {
