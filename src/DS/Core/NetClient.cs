@@ -150,9 +150,8 @@ namespace DS.Core {
             Write(hello.ToArray());
             Dispatch("connect", SocketCode.Connected);
             try {
-                byte[] payload;
-                while ((payload = await ReadFrame()) != null) {
-                    Receive(new ByteArray(payload));
+                while (true) {
+                    Receive(new ByteArray(await ReadFrame()));
                 }
             } catch (Exception) {
             }
@@ -186,24 +185,11 @@ namespace DS.Core {
         }
 
         private async Task<byte[]> ReadFrame() {
-            byte[] head = await ReadExactly(4);
-            if (head == null) {
-                return null;
-            }
-            return await ReadExactly(new ByteArray(head).ReadInt());
-        }
-
-        private async Task<byte[]> ReadExactly(int length) {
-            byte[] buffer = new byte[length];
-            int read = 0;
-            while (read < length) {
-                int n = await _stream.ReadAsync(buffer, read, length - read);
-                if (n == 0) {
-                    return null;
-                }
-                read += n;
-            }
-            return buffer;
+            byte[] head = new byte[4];
+            await _stream.ReadExactlyAsync(head);
+            byte[] payload = new byte[new ByteArray(head).ReadInt()];
+            await _stream.ReadExactlyAsync(payload);
+            return payload;
         }
     }
 }
