@@ -32,6 +32,7 @@ public static class GPSAddress
         if (maxWait < 1)
         {
             LuaInterface.Debugger.LogError("Init GPS service time out");
+            Input.location.Stop();
             callback.Call<bool, int, int>(false, 0, 0);
             callback.Dispose();
             yield break;
@@ -40,6 +41,7 @@ public static class GPSAddress
         if (Input.location.status == LocationServiceStatus.Failed)
         {
             LuaInterface.Debugger.LogError("Unable to determine device location");
+            Input.location.Stop();
             callback.Call<bool, int, int>(false, 0, 0);
             callback.Dispose();
             yield break;

@@ -187,13 +187,13 @@ public class GameApplication : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Always reports 1 to Lua; the callback is disposed but the field keeps the disposed
-	/// reference.
+	/// Always reports 1 to Lua, once per share.
 	/// </summary>
 	private void _OnSharecallback() {
 		if (_share_callback != null) {
 			_share_callback.Call (1);
 			_share_callback.Dispose ();
+			_share_callback = null;
 		}
 	}
 

@@ -24,9 +24,9 @@ public static class TakeScreenShot
             File.Delete(screenshotpath);
         }
 
-        if(FileExist(screenshotpath))
+        if(FileExist(thumbpath))
         {
-            File.Delete(screenshotpath);
+            File.Delete(thumbpath);
         }
 
         GameApplication.Instance.StartCoroutine(CheckFile(callback));
@@ -41,12 +41,14 @@ public static class TakeScreenShot
         }else
         {
             yield return new WaitForEndOfFrame();
+            Object.Destroy(screenShot);
+            Object.Destroy(thumb);
             screenShot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
             Rect rect = new Rect(0, 0, Screen.width, Screen.height);
             screenShot.ReadPixels(rect, 0, 0, false);
             screenShot.Apply();
 
-            if (Screen.orientation == ScreenOrientation.LandscapeLeft)
+            if (Screen.orientation == ScreenOrientation.LandscapeLeft || Screen.orientation == ScreenOrientation.LandscapeRight)
             {
                 w = 240;
                 h = (int)(240f * Screen.height / Screen.width);

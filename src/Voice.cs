@@ -26,6 +26,12 @@ public static class Voice
     //结束录音
     public static bool EndRecord(string desk,string userid,LuaFunction callback)
     {
+        //没有录音或已取消
+        if (_clip == null)
+        {
+            Microphone.End(null);
+            return false;
+        }
         int recordTimes;
         int position = Microphone.GetPosition(null);
         if (Microphone.IsRecording(null))
@@ -36,7 +42,8 @@ public static class Voice
         {
             recordTimes = 10;
         }
-        int position2 = Microphone.GetPosition(null);
+        //录满20秒后麦克风自动停止，整段都是录音
+        int position2 = Microphone.IsRecording(null) ? Microphone.GetPosition(null) : _clip.samples;
         Microphone.End(null);
         
         if (recordTimes < 1f)
@@ -96,7 +103,8 @@ public static class Voice
         yield return www;
         if (callback != null)
         {
-            callback.Call<string>(filename);
+            //上传失败时回调nil
+            callback.Call<string>(string.IsNullOrEmpty(www.error) ? filename : null);
             callback.Dispose();
         }
     }
@@ -167,6 +175,12 @@ public static class Voice
                 callback.Call<AudioClip>(clip);
                 callback.Dispose();
             }
+        }
+        else if (callback != null)
+        {
+            //下载失败时回调nil
+            callback.Call<AudioClip>(null);
+            callback.Dispose();
         }
     }
     #endregion

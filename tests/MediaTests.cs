@@ -36,7 +36,7 @@ public class MediaTests {
         Assert.Equal(uploads, Voice.EndRecord("7", user, Boot.Lua.GetFunction("Uploaded")));
         if (!uploads) return null;
         Boot.Until(() => Boot.Lua["uploaded"] != null);
-        return Fetch((string)Boot.Lua["uploaded"]);
+        return Boot.Lua["uploaded"] is string name ? Fetch(name) : null;
     }
 
     // A server download builds a new clip each time; the cache gives back the recorded one.
@@ -57,7 +57,7 @@ public class MediaTests {
     public void VoiceUploadsRecordingsAndDownloadsFromCacheOrServer() {
         string voiceDir = Path.Combine(Boot.Data, "voice-server");
         using HttpServer server = new HttpServer(0, Boot.Data, voiceDir);
-        Boot.Start("function Uploaded(name) uploaded = name end\nfunction Got(c) clip = c end", server.Url);
+        Boot.Start("function Uploaded(name) uploaded = name or false end\nfunction Got(c) clip = c end", server.Url);
         Voice.CrealRecord();
 
         Assert.Null(Record(15, "u1", false));
@@ -86,6 +86,14 @@ public class MediaTests {
         AudioClip again = Fetch(second.name);
         Assert.NotSame(second, again);
         Assert.Equal(second.samples, again.samples);
+
+        // Left to the 20 s limit, the microphone stops by itself and the whole clip is kept; ending again has nothing.
+        Assert.Equal(20 * Voice.SamplingRate, Record(620, "u2", true).samples);
+        Assert.False(Voice.EndRecord("7", "u2", null));
+        // A failed upload calls back nil, not the name.
+        Voice.VoiceUpload = server.Url + "voice/none";
+        Assert.Null(Record(45, "u3", true));
+        Assert.Equal(false, Boot.Lua["uploaded"]);
     }
 
     [Fact]

@@ -78,10 +78,10 @@ public class ResourceTests {
         Assert.False(Open("chars.ab"));
         Lua("R.ReadAssetConfig('res') assert(R.LoadObject('res/Hero', GO) ~= hero)");
 
-        // A duplicate path stops the reading at it, on every read.
+        // A duplicate path is skipped, the first kept; the entries after it are read.
         Pack(P, "dup", "A@p.ab", "A@q.ab", "C@p.ab");
         Lua(@"R.ReadAssetConfig('dup') R.ReadAssetConfig('dup')
-            assert(R.GetAssetConfig('dup/C') == nil)
+            assert(R.LoadObject('dup/C', GO))
             cfg = R.GetAssetConfig('dup/A')");
         Assert.Equal("dup/p.ab", ((AssetConfig)Boot.Lua["cfg"]).PackPath);
     }

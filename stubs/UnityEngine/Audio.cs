@@ -47,25 +47,31 @@ namespace UnityEngine {
         static AudioClip _clip;
         static float _startTime;
         static int _frequency;
+        static bool _loop;
 
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) {
             _frequency = frequency;
+            _loop = loop;
             _startTime = Time.time;
             _clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
             return _clip;
         }
 
-        public static bool IsRecording(string deviceName) { return _clip != null; }
-
-        public static int GetPosition(string deviceName) {
-            if (_clip == null) return 0;
-            return Math.Min((int)((Time.time - _startTime) * _frequency), _clip.samples);
+        // The device's own position; a recording that doesn't loop stops by itself once its clip is full.
+        static int Heard() {
+            int heard = (int)((Time.time - _startTime) * _frequency);
+            if (_clip != null && !_loop && heard >= _clip.samples) End(null);
+            return _clip == null ? 0 : Math.Min(heard, _clip.samples);
         }
+
+        public static bool IsRecording(string deviceName) { Heard(); return _clip != null; }
+
+        public static int GetPosition(string deviceName) { return Heard(); }
 
         /// <summary>Stops recording; what was heard (a 440 Hz tone) is in the clip up to the position.</summary>
         public static void End(string deviceName) {
             if (_clip == null) return;
-            float[] heard = new float[GetPosition(deviceName)];
+            float[] heard = new float[Math.Min((int)((Time.time - _startTime) * _frequency), _clip.samples)];
             for (int i = 0; i < heard.Length; i++) heard[i] = 0.25f * (float)Math.Sin(2 * Math.PI * 440 * i / _frequency);
             _clip.SetData(heard, 0);
             _clip = null;

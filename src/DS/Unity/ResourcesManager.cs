@@ -317,11 +317,10 @@ namespace DS.Unity {
                 config.Name = b_array.ReadUTF();
                 config.Path = b_array.ReadUTF();
                 config.PackPath = b_array.ReadUTF();
-                // On a duplicate path reading stops, but the folder is still not marked loaded, so
-                // it will be read again next call.
+                // A duplicate path is logged and skipped; the entries after it are still read.
                 if (_assetConfigMapByPath.ContainsKey(config.Path)) {
                     DS.Core.Debugger.LogError(config.Path);
-                    return;
+                    continue;
                 }
                 _assetConfigMapByPath.Add(config.Path, config);
 
