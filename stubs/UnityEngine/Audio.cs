@@ -57,11 +57,12 @@ namespace UnityEngine {
             return _clip;
         }
 
-        // The device's own position; a recording that doesn't loop stops by itself once its clip is full.
+        static int Position() { return Math.Min((int)((Time.time - _startTime) * _frequency), _clip.samples); }
+
+        // A recording that doesn't loop stops by itself once its clip is full.
         static int Heard() {
-            int heard = (int)((Time.time - _startTime) * _frequency);
-            if (_clip != null && !_loop && heard >= _clip.samples) End(null);
-            return _clip == null ? 0 : Math.Min(heard, _clip.samples);
+            if (_clip != null && !_loop && Position() == _clip.samples) End(null);
+            return _clip == null ? 0 : Position();
         }
 
         public static bool IsRecording(string deviceName) { Heard(); return _clip != null; }
@@ -71,7 +72,7 @@ namespace UnityEngine {
         /// <summary>Stops recording; what was heard (a 440 Hz tone) is in the clip up to the position.</summary>
         public static void End(string deviceName) {
             if (_clip == null) return;
-            float[] heard = new float[Math.Min((int)((Time.time - _startTime) * _frequency), _clip.samples)];
+            float[] heard = new float[Position()];
             for (int i = 0; i < heard.Length; i++) heard[i] = 0.25f * (float)Math.Sin(2 * Math.PI * 440 * i / _frequency);
             _clip.SetData(heard, 0);
             _clip = null;
