@@ -4,28 +4,24 @@
 /// </summary>
 public class DS_Unity_LuaNetClientWrap
 {
-	public DS_Unity_LuaNetClientWrap()
-	{
-	}
-
 	public static void Register(LuaInterface.LuaState L)
 	{
 		// Registered with object as base type, so Lua sees no inherited members beyond those
 		// listed here.
 		L.BeginClass(typeof(DS.Unity.LuaNetClient), typeof(object), null);
-		L.RegFunction("Connect", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.Connect));
-		L.RegFunction("Send", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.Send));
-		L.RegFunction("SetCallBackListener", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.SetCallBackListener));
-		L.RegFunction("SetNetEventListener", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.SetNetEventListener));
-		L.RegFunction("SetNetConnectListener", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.SetNetConnectListener));
-		L.RegFunction("ClearActionQueue", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.ClearActionQueue));
-		L.RegFunction("Destroy", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.Destroy));
+		L.RegFunction("Connect", Connect);
+		L.RegFunction("Send", Send);
+		L.RegFunction("SetCallBackListener", SetCallBackListener);
+		L.RegFunction("SetNetEventListener", SetNetEventListener);
+		L.RegFunction("SetNetConnectListener", SetNetConnectListener);
+		L.RegFunction("ClearActionQueue", ClearActionQueue);
+		L.RegFunction("Destroy", Destroy);
 		// Lua constructs instances through New rather than a call on the class table.
-		L.RegFunction("New", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap._CreateDS_Unity_LuaNetClient));
-		L.RegFunction("__tostring", new LuaInterface.LuaCSFunction(LuaInterface.ToLua.op_ToString));
-		L.RegVar("Session", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.get_Session), new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.set_Session));
+		L.RegFunction("New", _CreateDS_Unity_LuaNetClient);
+		L.RegFunction("__tostring", LuaInterface.ToLua.op_ToString);
+		L.RegVar("Session", get_Session, set_Session);
 		// No setter is passed, so AveragePingTime is read-only from Lua.
-		L.RegVar("AveragePingTime", new LuaInterface.LuaCSFunction(DS_Unity_LuaNetClientWrap.get_AveragePingTime), null);
+		L.RegVar("AveragePingTime", get_AveragePingTime, null);
 		L.EndClass();
 	}
 

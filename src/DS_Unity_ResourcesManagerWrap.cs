@@ -4,25 +4,21 @@
 /// </summary>
 public class DS_Unity_ResourcesManagerWrap
 {
-	public DS_Unity_ResourcesManagerWrap()
-	{
-	}
-
 	public static void Register(LuaInterface.LuaState L)
 	{
 		// Static lib: functions are called without an instance, so argument slots begin at 1.
 		L.BeginStaticLibs("ResourcesManager");
-		L.RegFunction("Init", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.Init));
-		L.RegFunction("LoadObject", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.LoadObject));
-		L.RegFunction("UnLoad", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.UnLoad));
-		L.RegFunction("UnLoadBundle", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.UnLoadBundle));
-		L.RegFunction("UnLoadBundle1", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.UnLoadBundle1));
-		L.RegFunction("Load", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.Load));
-		L.RegFunction("DestroyAll", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.DestroyAll));
-		L.RegFunction("ClearTempAsset", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.ClearTempAsset));
-		L.RegFunction("GetAssetConfig", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.GetAssetConfig));
-		L.RegFunction("ReadAssetConfig", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.ReadAssetConfig));
-		L.RegVar("OS_Dir", new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.get_OS_Dir), new LuaInterface.LuaCSFunction(DS_Unity_ResourcesManagerWrap.set_OS_Dir));
+		L.RegFunction("Init", Init);
+		L.RegFunction("LoadObject", LoadObject);
+		L.RegFunction("UnLoad", UnLoad);
+		L.RegFunction("UnLoadBundle", UnLoadBundle);
+		L.RegFunction("UnLoadBundle1", UnLoadBundle1);
+		L.RegFunction("Load", Load);
+		L.RegFunction("DestroyAll", DestroyAll);
+		L.RegFunction("ClearTempAsset", ClearTempAsset);
+		L.RegFunction("GetAssetConfig", GetAssetConfig);
+		L.RegFunction("ReadAssetConfig", ReadAssetConfig);
+		L.RegVar("OS_Dir", get_OS_Dir, set_OS_Dir);
 		L.EndStaticLibs();
 	}
 

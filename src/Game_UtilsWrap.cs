@@ -1,9 +1,5 @@
 public class Game_UtilsWrap
 {
-	public Game_UtilsWrap()
-	{
-	}
-
 	/// <summary>
 	/// Publishes the helpers as a static table named Utils, so scripts call Utils.CopyPrefab(...)
 	/// and so on. Every function must be registered between BeginStaticLibs and EndStaticLibs.
@@ -11,16 +7,16 @@ public class Game_UtilsWrap
 	public static void Register(LuaInterface.LuaState L)
 	{
 		L.BeginStaticLibs("Utils");
-		L.RegFunction("CopyPrefab", new LuaInterface.LuaCSFunction(CopyPrefab));
-		L.RegFunction("SetNativeObject", new LuaInterface.LuaCSFunction(SetNativeObject));
-		L.RegFunction("GetTime", new LuaInterface.LuaCSFunction(GetTime));
-		L.RegFunction("IsDoubleClick", new LuaInterface.LuaCSFunction(IsDoubleClick));
-		L.RegFunction("SetController", new LuaInterface.LuaCSFunction(SetController));
-		L.RegFunction("SetAnimationCurve", new LuaInterface.LuaCSFunction(SetAnimationCurve));
-		L.RegFunction("SaveLocalFile", new LuaInterface.LuaCSFunction(SaveLocalFile));
-		L.RegFunction("LoadLocalFile", new LuaInterface.LuaCSFunction(LoadLocalFile));
-		L.RegFunction("ClearLocalFile", new LuaInterface.LuaCSFunction(ClearLocalFile));
-		L.RegFunction("LocalAddress", new LuaInterface.LuaCSFunction(LocalAddress));
+		L.RegFunction("CopyPrefab", CopyPrefab);
+		L.RegFunction("SetNativeObject", SetNativeObject);
+		L.RegFunction("GetTime", GetTime);
+		L.RegFunction("IsDoubleClick", IsDoubleClick);
+		L.RegFunction("SetController", SetController);
+		L.RegFunction("SetAnimationCurve", SetAnimationCurve);
+		L.RegFunction("SaveLocalFile", SaveLocalFile);
+		L.RegFunction("LoadLocalFile", LoadLocalFile);
+		L.RegFunction("ClearLocalFile", ClearLocalFile);
+		L.RegFunction("LocalAddress", LocalAddress);
 		L.EndStaticLibs();
 	}
 
