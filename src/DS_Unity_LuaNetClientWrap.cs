@@ -89,12 +89,12 @@ public class DS_Unity_LuaNetClientWrap
 			// arguments.
 			LuaInterface.ToLua.CheckArgsCount(L, 4);
 			DS.Unity.LuaNetClient luaNetClient = (DS.Unity.LuaNetClient)LuaInterface.ToLua.CheckObject<DS.Unity.LuaNetClient>(L, 1);
-			string str = LuaInterface.ToLua.CheckString(L, 2);
-			string log = LuaInterface.ToLua.CheckString(L, 3);
+			string cmd = LuaInterface.ToLua.CheckString(L, 2);
+			string data = LuaInterface.ToLua.CheckString(L, 3);
 			// The callback must be a Lua function; nil fails the check instead of being passed
 			// through.
 			LuaInterface.LuaFunction luaFunction = LuaInterface.ToLua.CheckLuaFunction(L, 4);
-			luaNetClient.Send(str, log, luaFunction);
+			luaNetClient.Send(cmd, data, luaFunction);
 			return 0;
 		}
 		catch (System.Exception ex)

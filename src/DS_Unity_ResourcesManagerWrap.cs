@@ -44,10 +44,10 @@ public class DS_Unity_ResourcesManagerWrap
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
-			string str = LuaInterface.ToLua.CheckString(L, 1);
+			string path = LuaInterface.ToLua.CheckString(L, 1);
 			// The second argument must be a Lua-side type object that ToLua maps to a System.Type.
 			System.Type type = LuaInterface.ToLua.CheckMonoType(L, 2);
-			UnityEngine.Object o = DS.Unity.ResourcesManager.LoadObject(str, type);
+			UnityEngine.Object o = DS.Unity.ResourcesManager.LoadObject(path, type);
 			// Push is used instead of PushObject so a UnityEngine.Object result is handled through
 			// ToLua's Unity-object path.
 			LuaInterface.ToLua.Push(L, o);
@@ -65,8 +65,8 @@ public class DS_Unity_ResourcesManagerWrap
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 1);
-			string abPath = LuaInterface.ToLua.CheckString(L, 1);
-			DS.Unity.ResourcesManager.UnLoad(abPath);
+			string assetPath = LuaInterface.ToLua.CheckString(L, 1);
+			DS.Unity.ResourcesManager.UnLoad(assetPath);
 			return 0;
 		}
 		catch (System.Exception ex)
@@ -84,16 +84,16 @@ public class DS_Unity_ResourcesManagerWrap
 			int count = LuaInterface.LuaDLL.lua_gettop(L);
 			if (count == 1)
 			{
-				string str = LuaInterface.ToLua.CheckString(L, 1);
-				DS.Unity.ResourcesManager.UnLoadBundle(str, true);
+				string assetPath = LuaInterface.ToLua.CheckString(L, 1);
+				DS.Unity.ResourcesManager.UnLoadBundle(assetPath, true);
 				return 0;
 			}
 			if (count == 2)
 			{
-				string str2 = LuaInterface.ToLua.CheckString(L, 1);
+				string assetPath = LuaInterface.ToLua.CheckString(L, 1);
 				// The flag must be a real boolean; nil or a number fails the check.
 				bool flag = LuaInterface.LuaDLL.luaL_checkboolean(L, 2);
-				DS.Unity.ResourcesManager.UnLoadBundle(str2, flag);
+				DS.Unity.ResourcesManager.UnLoadBundle(assetPath, flag);
 				return 0;
 			}
 			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.UnLoadBundle");
@@ -113,15 +113,15 @@ public class DS_Unity_ResourcesManagerWrap
 			int count = LuaInterface.LuaDLL.lua_gettop(L);
 			if (count == 1)
 			{
-				string str = LuaInterface.ToLua.CheckString(L, 1);
-				DS.Unity.ResourcesManager.UnLoadBundle1(str, true);
+				string packPath = LuaInterface.ToLua.CheckString(L, 1);
+				DS.Unity.ResourcesManager.UnLoadBundle1(packPath, true);
 				return 0;
 			}
 			if (count == 2)
 			{
-				string str2 = LuaInterface.ToLua.CheckString(L, 1);
+				string packPath = LuaInterface.ToLua.CheckString(L, 1);
 				bool flag = LuaInterface.LuaDLL.luaL_checkboolean(L, 2);
-				DS.Unity.ResourcesManager.UnLoadBundle1(str2, flag);
+				DS.Unity.ResourcesManager.UnLoadBundle1(packPath, flag);
 				return 0;
 			}
 			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.UnLoadBundle1");
@@ -138,9 +138,9 @@ public class DS_Unity_ResourcesManagerWrap
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 2);
-			string str = LuaInterface.ToLua.CheckString(L, 1);
+			string path = LuaInterface.ToLua.CheckString(L, 1);
 			System.Type type = LuaInterface.ToLua.CheckMonoType(L, 2);
-			UnityEngine.Object o = DS.Unity.ResourcesManager.Load(str, type);
+			UnityEngine.Object o = DS.Unity.ResourcesManager.Load(path, type);
 			LuaInterface.ToLua.Push(L, o);
 			return 1;
 		}
@@ -170,7 +170,7 @@ public class DS_Unity_ResourcesManagerWrap
 	{
 		try
 		{
-			// With no argument the time passed is 1; any count above one raises a Lua error.
+			// With no argument the type passed is 1; any count above one raises a Lua error.
 			int count = LuaInterface.LuaDLL.lua_gettop(L);
 			if (count == 0)
 			{
@@ -180,8 +180,8 @@ public class DS_Unity_ResourcesManagerWrap
 			if (count == 1)
 			{
 				// Cast truncates toward zero, so 0.5 becomes 0.
-				int time = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 1);
-				DS.Unity.ResourcesManager.ClearTempAsset(time);
+				int type = (int)LuaInterface.LuaDLL.luaL_checknumber(L, 1);
+				DS.Unity.ResourcesManager.ClearTempAsset(type);
 				return 0;
 			}
 			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.ClearTempAsset");
@@ -198,8 +198,8 @@ public class DS_Unity_ResourcesManagerWrap
 		try
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 1);
-			string luaFileName = LuaInterface.ToLua.CheckString(L, 1);
-			DS.Unity.AssetConfig config = DS.Unity.ResourcesManager.GetAssetConfig(luaFileName);
+			string assetPath = LuaInterface.ToLua.CheckString(L, 1);
+			DS.Unity.AssetConfig config = DS.Unity.ResourcesManager.GetAssetConfig(assetPath);
 			// PushObject wraps the config as userdata for Lua.
 			LuaInterface.ToLua.PushObject(L, config);
 			return 1;
@@ -224,8 +224,8 @@ public class DS_Unity_ResourcesManagerWrap
 			}
 			if (count == 1)
 			{
-				string luaFileName = LuaInterface.ToLua.CheckString(L, 1);
-				DS.Unity.ResourcesManager.ReadAssetConfig(luaFileName);
+				string basePath = LuaInterface.ToLua.CheckString(L, 1);
+				DS.Unity.ResourcesManager.ReadAssetConfig(basePath);
 				return 0;
 			}
 			return LuaInterface.LuaDLL.luaL_throw(L, "invalid arguments to method: DS.Unity.ResourcesManager.ReadAssetConfig");
@@ -257,8 +257,8 @@ public class DS_Unity_ResourcesManagerWrap
 		{
 			// Slot 2 holds the value; ToLua passes the library table or key in slot 1 for static
 			// setters.
-			string oS_Dir = LuaInterface.ToLua.CheckString(L, 2);
-			DS.Unity.ResourcesManager.OS_Dir = oS_Dir;
+			string osDir = LuaInterface.ToLua.CheckString(L, 2);
+			DS.Unity.ResourcesManager.OS_Dir = osDir;
 			return 0;
 		}
 		catch (System.Exception ex)
