@@ -55,7 +55,7 @@ public class DSLuaClient : LuaClient {
     /// <summary>
     /// 程序暂停
     /// </summary>
-    public void OnApplicationPause1() {
+    public void OnApplicationPaused() {
         if (_applicationPause != null) {
             _applicationPause.BeginPCall();
             _applicationPause.PCall();

@@ -157,7 +157,7 @@ public class GameApplication : MonoBehaviour {
             // Pending HTTP requests are dropped on pause before Lua is told.
             BestHTTP.HTTPManager.ClearRequestQueue();
             if (_luaClient != null) {
-                _luaClient.OnApplicationPause1();
+                _luaClient.OnApplicationPaused();
             }
         }
     }
