@@ -43,16 +43,16 @@ public static class Voice
             recordTimes = 10;
         }
         //录满20秒后麦克风自动停止，整段都是录音
-        int position2 = Microphone.IsRecording(null) ? Microphone.GetPosition(null) : _clip.samples;
+        int sampleCount = Microphone.IsRecording(null) ? Microphone.GetPosition(null) : _clip.samples;
         Microphone.End(null);
         
-        if (recordTimes < 1f)
+        if (recordTimes < 1)
         {
             _clip = null;
             return false;
         }
         
-        float[] samples = new float[position2];
+        float[] samples = new float[sampleCount];
         _clip.GetData(samples, 0);
         DateTime now = DateTime.Now;
 
@@ -61,7 +61,7 @@ public static class Voice
 
         //量化压缩录音数据
         byte[] data = new byte[samples.Length * 2];
-        int rescale = 32767;
+        int rescale = short.MaxValue;
         for (int i = 0; i < samples.Length; i++)
         {
             short temshort = (short)(samples[i] * rescale);
@@ -163,10 +163,10 @@ public static class Voice
             data = BestHTTP.Decompression.Zlib.DeflateStream.UncompressBuffer(data);
             AudioClip clip = AudioClip.Create(url, data.Length / 2, 1, SamplingRate, false);
             float[] f = new float[data.Length / 2];
-            float rescale = 32767f;
+            float rescale = short.MaxValue;
             for (int i = 0; i < f.Length; i++)
             {
-                f[i] = (float)BitConverter.ToInt16(data, i * 2) / rescale;
+                f[i] = BitConverter.ToInt16(data, i * 2) / rescale;
             }
             clip.SetData(f, 0);
             clip.name = url;
