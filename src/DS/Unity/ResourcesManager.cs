@@ -51,8 +51,7 @@ namespace DS.Unity {
         /// <param name="assetPath"></param>
         /// <returns></returns>
         public static T LoadBundleTemp<T>(string assetPath,int type = 1) where T : UnityEngine.Object {
-            T result = LoadObject<T>(assetPath);
-            return result;
+            return LoadObject<T>(assetPath);
         }
 
         /// <summary>
