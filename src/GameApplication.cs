@@ -263,12 +263,12 @@ public class GameApplication : MonoBehaviour {
         // Centred horizontally on the root.
         _version_view.x = (GRoot.inst.width - _version_view.width) / 2;
         _version_view.GetChild("tex_info").text = "正在检查资源。。。";
-		GProgressBar _pd = _version_view.GetChild ("pb_progress").asProgress;
-		_pd.value =0;
+		GProgressBar _progress_bar = _version_view.GetChild ("pb_progress").asProgress;
+		_progress_bar.value =0;
 
 		StartCoroutine (VersionUpdateCheck (data,(float progress, bool finish) => {
 
-			_pd.value = progress*100;
+			_progress_bar.value = progress*100;
 			if (finish) {
 				callback.Call ();
 				callback.Dispose ();
@@ -280,14 +280,14 @@ public class GameApplication : MonoBehaviour {
 
 	IEnumerator VersionUpdateCheck(LuaTable data, Action<float,bool> onback,GObject tip) {
 
-		Hashtable d_l = data.ToDictTable().ToHashtable();
+		Hashtable game_map = data.ToDictTable().ToHashtable();
 
 		int with_pack = HideSdk?1:2;
 		// Overrides the value from HideSdk, so with_pack is always 1 plus the Other flag.
 		with_pack = 1;
 		with_pack |= (int)VersionWithPack.Other;
 
-		foreach (DictionaryEntry obj in d_l) {
+		foreach (DictionaryEntry obj in game_map) {
 			LuaTable game_data = (LuaTable)obj.Value;
 			LuaTable game_table = (LuaTable)game_data["table_data"];
 
