@@ -33,9 +33,6 @@ public class TestConsole{
     private Color currentColor = Color.white;
     private int currentFontSize = 30;
     private int changeFontSize = 2;
-    public TestConsole() {
-       
-    }
     //-----------控制台开启关闭------------
     private bool 	_open;
     private bool 	_init;
