@@ -43,7 +43,7 @@ public static class Voice
             recordTimes = 10;
         }
         //录满20秒后麦克风自动停止，整段都是录音
-        int sampleCount = Microphone.IsRecording(null) ? Microphone.GetPosition(null) : _clip.samples;
+        int sampleCount = Microphone.IsRecording(null) ? position : _clip.samples;
         Microphone.End(null);
         
         if (recordTimes < 1)
